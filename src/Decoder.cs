@@ -46,9 +46,7 @@ namespace VD_NEW
                         // item are ignored.
                         if (strNum != null && (!string.IsNullOrEmpty(itemName)) && resultNum != -1 && strNum.Length > resultNum)
                         {
-                            // Counts distinct values of the first column (the sequence number),
-                            // not distinct barcodes.
-                            mCodes.Add(strNum[0]);
+                            mCodes.Add(strNum[barcodeNum]);
                             strNum[resultNum] = strNum[resultNum].Trim();
                             results.Add("@@-" + strNum[barcodeNum] + "@@" + itemName + "@@" + strNum[resultNum]);
                         }
