@@ -44,7 +44,7 @@ namespace VD_NEW
                         // Rows are only emitted once an item section and its result column are
                         // known, and the row has enough columns; rows before the first configured
                         // item are ignored.
-                        if (strNum != null && (!string.IsNullOrEmpty(itemName)) && resultNum != -1 && strNum.Length > resultNum)
+                        if (strNum != null && (!string.IsNullOrEmpty(itemName)) && resultNum != -1 && strNum.Length > Math.Max(barcodeNum, resultNum))
                         {
                             mCodes.Add(strNum[barcodeNum]);
                             strNum[resultNum] = strNum[resultNum].Trim();
@@ -155,9 +155,8 @@ namespace VD_NEW
                     string line = string.Empty;
                     // Skips blank lines after the item line and reads the next non-empty one as
                     // the column header; this advances the caller's loop index, so the header line
-                    // is never treated as a sample row. A blank tail after the last item line runs
-                    // past the array end.
-                    while (string.IsNullOrEmpty(line = lines[++i])) { }
+                    // is never treated as a sample row. It stops at the end of the file.
+                    while (++i < lines.Length && string.IsNullOrEmpty(line = lines[i])) { }
                     string[] data = Regex.Split(line, "\t", RegexOptions.IgnoreCase);
                     string barcodeSet = GetSampleInfoByKey(SETTING_BARCODE, line, keySetting, false);
                     string resultSet = GetSampleInfoByKey(SETTING_RESULT, line, keySetting, false);

@@ -40,7 +40,9 @@ namespace VD_NEW.Tests
                 "项目名称：谷草转氨酶",
                 "序号\t结果\t样本条码",
                 "3\t28.0\tB001",
-                "4\t30.5\tB002"), Encoding.GetEncoding("gb2312"));
+                "4\t30.5\tB002",
+                "项目名称：总胆红素",
+                ""), Encoding.GetEncoding("gb2312"));
             Decoder decoder = new Decoder();
 
             Assert.Equal(new[] { "@@-B001@@ALT@@35.2", "@@-B002@@ALT@@40.1", "@@-B001@@AST@@28.0", "@@-B002@@AST@@30.5" }, decoder.Decode(path));
