@@ -38,13 +38,13 @@ namespace VD_NEW
                     {
                         continue;
                     }
-                    if (!string.IsNullOrEmpty(arr[i]) && (!(string.IsNullOrWhiteSpace(arr[i]))) && numStartRegex.IsMatch(arr[i]))//序号不为空
+                    if (!string.IsNullOrWhiteSpace(arr[i]) && numStartRegex.IsMatch(arr[i]))//序号不为空
                     {
                         string[] strNum = Regex.Split(arr[i], "\t", RegexOptions.IgnoreCase);
                         // Rows are only emitted once an item section and its result column are
                         // known, and the row has enough columns; rows before the first configured
                         // item are ignored.
-                        if (strNum != null && (!string.IsNullOrEmpty(itemName)) && resultNum != -1 && strNum.Length > Math.Max(barcodeNum, resultNum))
+                        if (!string.IsNullOrEmpty(itemName) && resultNum != -1 && strNum.Length > Math.Max(barcodeNum, resultNum))
                         {
                             mCodes.Add(strNum[barcodeNum]);
                             strNum[resultNum] = strNum[resultNum].Trim();
@@ -75,7 +75,7 @@ namespace VD_NEW
         private Dictionary<string, string> LoadTestItem()
         {
             Dictionary<string, string> setting = new Dictionary<string, string>();
-            string path = Assembly.GetExecutingAssembly().Location.ToString();
+            string path = Assembly.GetExecutingAssembly().Location;
             string exePath = string.Format("{0}.config", path);
             // Prefers the assembly's own .config file when present, otherwise the host
             // application's settings.
@@ -133,7 +133,6 @@ namespace VD_NEW
                 }
                 else
                 {
-                    Match reMatch = Regex.Match(inputValue, newValue, RegexOptions.Singleline);
                     value = Regex.Match(inputValue, newValue, RegexOptions.Singleline).Groups[0].Value;
                 }
             }
