@@ -22,39 +22,39 @@ namespace VD_NEW
         public override List<string> Decode(string data)
         {
             List<string> results = new List<string>();
-            HashSet<string> mCodes = new HashSet<string>();
+            HashSet<string> barcodes = new HashSet<string>();
             using (StreamReader sr = new StreamReader(data, Encoding.GetEncoding("gb2312")))
             {
                 string dataAll = sr.ReadToEnd();
                 // Only the platform newline splits lines; other line endings leave the file as
                 // fewer, longer lines.
-                string[] arr = Regex.Split(dataAll, Environment.NewLine, RegexOptions.IgnoreCase);
+                string[] lines = Regex.Split(dataAll, Environment.NewLine, RegexOptions.IgnoreCase);
                 int barcodeNum = 0, resultNum = -1;
                 string itemName = "";
                 Dictionary<string, string> keySetting = LoadTestItem();
-                for (int i = 0; i < arr.Length; i++)
+                for (int i = 0; i < lines.Length; i++)
                 {
-                    if (string.IsNullOrEmpty(arr[i]))
+                    if (string.IsNullOrEmpty(lines[i]))
                     {
                         continue;
                     }
-                    if (!string.IsNullOrWhiteSpace(arr[i]) && numStartRegex.IsMatch(arr[i]))//序号不为空
+                    if (!string.IsNullOrWhiteSpace(lines[i]) && numStartRegex.IsMatch(lines[i]))//序号不为空
                     {
-                        string[] strNum = Regex.Split(arr[i], "\t", RegexOptions.IgnoreCase);
+                        string[] cells = Regex.Split(lines[i], "\t", RegexOptions.IgnoreCase);
                         // Rows are only emitted once an item section and its result column are
                         // known, and the row has enough columns; rows before the first configured
                         // item are ignored.
-                        if (!string.IsNullOrEmpty(itemName) && resultNum != -1 && strNum.Length > Math.Max(barcodeNum, resultNum))
+                        if (!string.IsNullOrEmpty(itemName) && resultNum != -1 && cells.Length > Math.Max(barcodeNum, resultNum))
                         {
-                            mCodes.Add(strNum[barcodeNum]);
-                            strNum[resultNum] = strNum[resultNum].Trim();
-                            results.Add("@@-" + strNum[barcodeNum] + "@@" + itemName + "@@" + strNum[resultNum]);
+                            barcodes.Add(cells[barcodeNum]);
+                            cells[resultNum] = cells[resultNum].Trim();
+                            results.Add("@@-" + cells[barcodeNum] + "@@" + itemName + "@@" + cells[resultNum]);
                         }
                     }
-                    GetBarcodeAndResultIndex(ref i, ref itemName, ref barcodeNum, ref resultNum, keySetting, arr);
+                    GetBarcodeAndResultIndex(ref i, ref itemName, ref barcodeNum, ref resultNum, keySetting, lines);
 
                 } //end for
-                msgs.Add("共扫描到条码[" + mCodes.Count.ToString() + "]个,结果[" + results.Count.ToString() + "]个");
+                msgs.Add("共扫描到条码[" + barcodes.Count.ToString() + "]个,结果[" + results.Count.ToString() + "]个");
             }
             return results;
         }
