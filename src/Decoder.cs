@@ -76,31 +76,31 @@ namespace VD_NEW
         {
             Dictionary<string, string> setting = new Dictionary<string, string>();
             string path = Assembly.GetExecutingAssembly().Location;
-            string exePath = string.Format("{0}.config", path);
+            string configPath = string.Format("{0}.config", path);
             // Prefers the assembly's own .config file when present, otherwise the host
             // application's settings.
-            if (!File.Exists(exePath))
+            if (!File.Exists(configPath))
             {
-                string[] routeList = ConfigurationManager.AppSettings.AllKeys;
-                foreach (string route in routeList)
+                string[] keys = ConfigurationManager.AppSettings.AllKeys;
+                foreach (string key in keys)
                 {
                     // Only "T_" keys are loaded; the item, barcode and result patterns share this
                     // prefix with the item mappings.
-                    if (route.StartsWith("T_"))
+                    if (key.StartsWith("T_"))
                     {
-                        setting.Add(route, ConfigurationManager.AppSettings[route]);
+                        setting.Add(key, ConfigurationManager.AppSettings[key]);
                     }
                 }
             }
             else
             {
-                System.Configuration.Configuration cfa = ConfigurationManager.OpenExeConfiguration(path);
-                string[] routeList = cfa.AppSettings.Settings.AllKeys;
-                foreach (string route in routeList)
+                System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(path);
+                string[] keys = config.AppSettings.Settings.AllKeys;
+                foreach (string key in keys)
                 {
-                    if (route.StartsWith("T_"))
+                    if (key.StartsWith("T_"))
                     {
-                        setting.Add(route, cfa.AppSettings.Settings[route].Value);
+                        setting.Add(key, config.AppSettings.Settings[key].Value);
                     }
                 }
             }
