@@ -121,19 +121,19 @@ namespace VD_NEW
             string re = keySetting[key];
             string value = "";
             // A comma-separated setting becomes an alternation, e.g. "A,B" gives "(A)|(B)".
-            string newValue = string.Format("({0})", string.Join(")|(", re.Split(',')));
+            string pattern = string.Format("({0})", string.Join(")|(", re.Split(',')));
             //判断是否匹配
-            if (Regex.IsMatch(inputValue, newValue))
+            if (Regex.IsMatch(inputValue, pattern))
             {
                 if (replace)
                 {//替换
                     // With replace, every matched label is removed and the rest of the line is the
                     // item name, which is then looked up as a "T_" key.
-                    value = Regex.Replace(inputValue, newValue, "");
+                    value = Regex.Replace(inputValue, pattern, "");
                 }
                 else
                 {
-                    value = Regex.Match(inputValue, newValue, RegexOptions.Singleline).Groups[0].Value;
+                    value = Regex.Match(inputValue, pattern, RegexOptions.Singleline).Groups[0].Value;
                 }
             }
             return value.Trim();
@@ -156,17 +156,17 @@ namespace VD_NEW
                     // the column header; this advances the caller's loop index, so the header line
                     // is never treated as a sample row. It stops at the end of the file.
                     while (++i < lines.Length && string.IsNullOrEmpty(line = lines[i])) { }
-                    string[] data = Regex.Split(line, "\t", RegexOptions.IgnoreCase);
+                    string[] headers = Regex.Split(line, "\t", RegexOptions.IgnoreCase);
                     string barcodeSet = GetSampleInfoByKey(SETTING_BARCODE, line, keySetting, false);
                     string resultSet = GetSampleInfoByKey(SETTING_RESULT, line, keySetting, false);
                     // Header cells must equal the matched text exactly; if no cell matches, the
                     // index from the previous item stays in effect.
-                    int k = Array.IndexOf<string>(data, barcodeSet);
+                    int k = Array.IndexOf<string>(headers, barcodeSet);
                     if (k != -1)
                     {
                         barcodeNum = k;
                     }
-                    k = Array.IndexOf<string>(data, resultSet);
+                    k = Array.IndexOf<string>(headers, resultSet);
                     if (k != -1)
                     {
                         resultNum = k;
